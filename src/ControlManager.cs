@@ -211,7 +211,13 @@ public class ControlManager : MonoBehaviour
         path = Application.persistentDataPath;
         // Pre-load lets listeners clear state before SaveData.current is replaced.
         current.PreLoadEvent();
-        SaveData.current = (SaveData)SerializationManager.Load(path + "/saves/islandmanager.island");
+        // A file that is missing or not a save leaves the island and its save data as they are.
+        SaveData loaded = SerializationManager.Load(path + "/saves/islandmanager.island") as SaveData;
+        if (loaded == null)
+        {
+            return;
+        }
+        SaveData.current = loaded;
         // Loading flag is on while listeners rebuild, so buildings created then skip placement
         // checks; it is cleared after state 1 is applied.
         InfoHolder.SetLoading(true);

@@ -223,7 +223,8 @@ public class MakeGrid : MonoBehaviour
                     pathstate[i, j] = SaveData.current.cubedata[i * columns + j].pathstate;
                     pathtype[i, j] = SaveData.current.cubedata[i * columns + j].pathtype;
                     cubeArray[i, j].GetComponent<CubeInfoHolder>().SetWaterfallState(0);
-                    cubeArray[i, j].GetComponent<CubeInfoHolder>().SetPathState(SaveData.current.cubedata[i * columns + j].pathtype);
+                    // The tile keeps 1 for a path, as painting sets it, and 0 for none.
+                    cubeArray[i, j].GetComponent<CubeInfoHolder>().SetPathState(Mathf.Min(SaveData.current.cubedata[i * columns + j].pathtype, 1));
                     cubeArray[i, j].GetComponent<CubeInfoHolder>().SetCorner(SaveData.current.cubedata[i * columns + j].watercorner);
                     cubeArray[i, j].GetComponent<CubeInfoHolder>().SetPathCorner(SaveData.current.cubedata[i * columns + j].pathcorner);
                     cubeArray[i, j].GetComponent<CubeInfoHolder>().SetState(SaveData.current.cubedata[i * columns + j].water);
