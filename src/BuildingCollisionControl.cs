@@ -92,7 +92,8 @@ public class BuildingCollisionControl : MonoBehaviour
 				}
 			}
 			// Codes: 1 structure, 2 cliff, 3 water. BuildingRemove keeps the placer's counts in
-			// step with the destroyed object.
+			// step with the destroyed object; only houses (0) and player houses (1) are counted,
+			// and ids 2 and 3 would count down the bridges and inclines.
 			if (settletaylor != 0)
 			{
 				if (settletaylor == 1)
@@ -107,7 +108,8 @@ public class BuildingCollisionControl : MonoBehaviour
 				{
 					ControlManager.current.SendPlayerMessage("too close to water!");
 				}
-				ControlManager.current.BuildingRemove(value);
+				if (value < 2)
+					ControlManager.current.BuildingRemove(value);
 				Destroy(gameObject);
 			}
 		}
@@ -161,7 +163,8 @@ public class BuildingCollisionControl : MonoBehaviour
 	{
 		if (statestate == 7 && state == 4)
 		{
-			ControlManager.current.BuildingRemove(value);
+			if (value < 2)
+				ControlManager.current.BuildingRemove(value);
 			Destroy(gameObject);
 		}
 	}
@@ -170,7 +173,8 @@ public class BuildingCollisionControl : MonoBehaviour
 	{
 		if (Input.GetMouseButtonDown(1) && state == 4)
 		{
-			ControlManager.current.BuildingRemove(value);
+			if (value < 2)
+				ControlManager.current.BuildingRemove(value);
 			Destroy(gameObject);
 		}
 	}
