@@ -163,7 +163,10 @@ public class Island
             new[] { new Vector2(1, 2), new Vector2(3, 1), new Vector2(4, 1), new Vector2(5, 1) });
         Set(cursor.GetComponent<CursorMove>(), "buildingplacer", buildingPlacer, "slopeinclineplacer", slopePlacer);
 
-        Set(control, "ac", Many(3, i => new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1))), "sounds", sounds, "ground", ground,
+        // Curve 0 is the click's bump and back, 1 the highlight's move, 2 the camera's ease.
+        AnimationCurve[] curves = { new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.5f, 1), new Keyframe(1, 0)),
+            new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1)), new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1)) };
+        Set(control, "ac", curves, "sounds", sounds, "ground", ground,
             "pathtex", pathtex = new Texture2D(70, 70), "saveprompt", savePrompt, "loadprompt", loadPrompt, "bob", bob);
         Set(manager.GetComponent<UIMoveController>(), "windows", windows);
 
