@@ -49,7 +49,6 @@ namespace UnityEngine
         public Color GetColor(string property) => colors.TryGetValue(property, out Color c) ? c : default;
         public void EnableKeyword(string keyword) => keywords.Add(keyword);
         public void DisableKeyword(string keyword) => keywords.Remove(keyword);
-        public bool IsKeywordEnabled(string keyword) => keywords.Contains(keyword);
     }
 
     /// <summary>Keeps real 8-bit pixels, row by row from the bottom.</summary>

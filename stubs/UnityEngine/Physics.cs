@@ -14,7 +14,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Collider collider;
-        public Vector3 point;
         public float distance;
     }
 
@@ -72,7 +71,7 @@ namespace UnityEngine
                 }
                 if (!inside && near <= far)
                 {
-                    hit = new RaycastHit { collider = box, distance = near, point = origin + direction * near };
+                    hit = new RaycastHit { collider = box, distance = near };
                 }
             }
             return hit.collider != null;
