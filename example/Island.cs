@@ -75,7 +75,7 @@ public class Island
     {
         for (int i = 0; i < values.Length; i += 2)
         {
-            FieldInfo f = typeof(T).GetField((string)values[i], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            FieldInfo f = component.GetType().GetField((string)values[i], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
             f.SetValue(component, f.FieldType.IsEnum ? Enum.ToObject(f.FieldType, values[i + 1]) : values[i + 1]);
         }
         return component;
@@ -227,11 +227,8 @@ public class Island
     {
         GameObject placer = Make(name, cursor, true, typeof(MeshFilter), typeof(MeshRenderer), type);
         GameObject selected = Make("Selected", placer, true, typeof(SpriteRenderer));
-        Component script = placer.GetComponent(type);
-        foreach ((string field, object value) in new (string, object)[] { ("meshes", Many(prefabs.Length, i => new Mesh { name = prefabs[i].name })), (prefabField, prefabs), ("selected", selected), ("widthvalues", footprints) })
-        {
-            type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(script, value);
-        }
+        Set(placer.GetComponent(type), "meshes", Many(prefabs.Length, i => new Mesh { name = prefabs[i].name }), prefabField, prefabs,
+            "selected", selected, "widthvalues", footprints);
         return placer;
     }
 
