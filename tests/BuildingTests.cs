@@ -9,15 +9,6 @@ public class BuildingTests
 
     static Island Tool(string sub, StringWriter output = null) => Scene.Load(output).Type("ui " + sub.TrimEnd('0', '1', '2', '3', '4', '5', '6', '7') + "\nui " + sub);
 
-    // Houses (2x2 with a tile of margin either side in x) fit every 4 tiles in x and 2 in z.
-    static void Houses(Island island, int count)
-    {
-        for (int i = 0; i < count; i++)
-        {
-            island.Type($"point {24 + 4 * (i % 6)} {24 + 4 * (i / 6)}\nclick");
-        }
-    }
-
     [Fact]
     public void ABuildingIsPlacedAtTheCursorAndListed()
     {
@@ -31,7 +22,7 @@ public class BuildingTests
     {
         var output = new StringWriter();
         Island island = Tool("building0", output);
-        Houses(island, 11);
+        island.ClickEach(11, Scene.HouseSpot);
         Assert.Equal(10, Count(island, "house"));
         Assert.Contains("message: you can only have 10 houses!", output.ToString());
 
@@ -45,10 +36,7 @@ public class BuildingTests
     {
         var output = new StringWriter();
         Island island = Tool("building1", output);
-        for (int i = 0; i < 9; i++)
-        {
-            island.Type($"point {24 + 5 * (i % 4)} {24 + 4 * (i / 4)}\nclick");
-        }
+        island.ClickEach(9, i => (24 + 5 * (i % 4), 24 + 4 * (i / 4)));
         Assert.Equal(8, Count(island, "playerhouse"));
         Assert.Contains("message: you can only have 8 player houses!", output.ToString());
     }
@@ -89,19 +77,16 @@ public class BuildingTests
     {
         var output = new StringWriter();
         Island island = Scene.Load(output).Type("key Alpha1\npoint 46 46\nclick\nui building\nui building0\npoint 46 46\nclick");
-        Houses(island, 10);
+        island.ClickEach(10, Scene.HouseSpot);
         island.Type("point 24 24\nclick 1\nui building7\npoint 28 24\nclick\nui building0");
         Assert.Equal(8, Count(island, "house"));
-        Houses(island, 3);
+        island.ClickEach(3, Scene.HouseSpot);
         Assert.Equal(10, Count(island, "house"));
         Assert.Single(output.ToString().Split('\n'), l => l.Contains("10 houses"));
 
         // A refused structure 3 is not an incline.
         island.Type("ui building3\npoint 46 46\nclick\nwait 2\nui bridge\nui bridge0");
-        for (int i = 0; i < 9; i++)
-        {
-            island.Type($"point {25 + 3 * i} 38\nclick");
-        }
+        island.ClickEach(9, i => (25 + 3 * i, 38));
         Assert.Equal(8, Count(island, "incline"));
         Assert.Contains("message: you can only have 8 inclines!", output.ToString());
     }
@@ -120,10 +105,7 @@ public class BuildingTests
         Assert.Equal("bridge1(Clone)", bridge.name);
         Assert.True(Turned(preview * Quaternion.Euler(new Vector3(0, 0, -45)), bridge.transform.rotation));
 
-        for (int i = 0; i < 8; i++)
-        {
-            island.Type($"point {25 + 3 * i} 40\nclick");
-        }
+        island.ClickEach(8, i => (25 + 3 * i, 40));
         Assert.Equal(8, Count(island, "bridge1"));
         Assert.Contains("message: you can only have 8 bridges!", output.ToString());
         island.Type("point 25 40\nclick 1\nui bridge4\npoint 28 40\nclick\nui bridge1\npoint 40 30\nclick\npoint 40 33\nclick");

@@ -83,12 +83,7 @@ public class SaveLoadTests
     [Fact]
     public void LoadedHousesCountTowardsTheLimit()
     {
-        Island saved = Scene.Load().Type("ui building\nui building0");
-        for (int i = 0; i < 10; i++)
-        {
-            saved.Type($"point {24 + 4 * (i % 6)} {24 + 4 * (i / 6)}\nclick");
-        }
-        saved.Type("key O\nui save");
+        Scene.Load().Type("ui building\nui building0").ClickEach(10, Scene.HouseSpot).Type("key O\nui save");
 
         var output = new StringWriter();
         Island loaded = Island.Load(output).Type("key L\nui load\nui building\nui building0\npoint 44 28\nclick");

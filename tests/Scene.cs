@@ -25,4 +25,18 @@ static class Scene
         }
         return island;
     }
+
+    /// <summary>Points at count tiles in turn, placing with a click on each.</summary>
+    public static Island ClickEach(this Island island, int count, Func<int, (int x, int z)> tile)
+    {
+        for (int i = 0; i < count; i++)
+        {
+            (int x, int z) = tile(i);
+            island.Type($"point {x} {z}\nclick");
+        }
+        return island;
+    }
+
+    /// <summary>Houses (2x2 with a tile of margin either side in x) fit every 4 tiles in x and 2 in z.</summary>
+    public static (int, int) HouseSpot(int i) => (24 + 4 * (i % 6), 24 + 4 * (i / 6));
 }
