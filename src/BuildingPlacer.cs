@@ -93,9 +93,13 @@ public class BuildingPlacer : MonoBehaviour
 				{
 					SaveData.current.buildingdata[i] = new BuildingData();
 				}
-				SaveData.current.buildingdata[i].x = (int)(buildingholder[i].transform.position.x * 4);
-				SaveData.current.buildingdata[i].y = (int)(buildingholder[i].transform.position.y * 4);
-				SaveData.current.buildingdata[i].z = (int)(buildingholder[i].transform.position.z * 4);
+				SaveData.current.buildingdata[i].x = Mathf.RoundToInt(buildingholder[i].transform.position.x * 4);
+				SaveData.current.buildingdata[i].y = Mathf.RoundToInt(buildingholder[i].transform.position.y * 4);
+				SaveData.current.buildingdata[i].z = Mathf.RoundToInt(buildingholder[i].transform.position.z * 4);
+			}
+			else
+			{
+				SaveData.current.buildingdata[i] = null;
 			}
 		}
 	}
@@ -120,18 +124,19 @@ public class BuildingPlacer : MonoBehaviour
 				// index i - 16 (slot 18 gives prefab 2).
 				if (i < 10)
 				{
-					// Dividing by 4.0f undoes the quarter-unit encoding used when saving.
-					buildingholder[i] = Instantiate(buildings[0], new Vector3(SaveData.current.buildingdata[i].x / 4.0f, SaveData.current.buildingdata[i].y / 4.0f, SaveData.current.buildingdata[i].z / 4.0f), ReturnRotation());
+					// Dividing by 4.0f undoes the quarter-unit encoding used when saving, and y takes
+					// back the sixteenth that placing puts a building below the cursor.
+					buildingholder[i] = Instantiate(buildings[0], new Vector3(SaveData.current.buildingdata[i].x / 4.0f, SaveData.current.buildingdata[i].y / 4.0f - 0.0625f, SaveData.current.buildingdata[i].z / 4.0f), ReturnRotation());
 					houses++;
 				}
 				else if (i < 18)
 				{
-					buildingholder[i] = Instantiate(buildings[1], new Vector3(SaveData.current.buildingdata[i].x / 4.0f, SaveData.current.buildingdata[i].y / 4.0f, SaveData.current.buildingdata[i].z / 4.0f), ReturnRotation());
+					buildingholder[i] = Instantiate(buildings[1], new Vector3(SaveData.current.buildingdata[i].x / 4.0f, SaveData.current.buildingdata[i].y / 4.0f - 0.0625f, SaveData.current.buildingdata[i].z / 4.0f), ReturnRotation());
 					yourhouses++;
 				}
 				else
 				{
-					buildingholder[i] = Instantiate(buildings[i - 16], new Vector3(SaveData.current.buildingdata[i].x / 4.0f, SaveData.current.buildingdata[i].y / 4.0f, SaveData.current.buildingdata[i].z / 4.0f), ReturnRotation());
+					buildingholder[i] = Instantiate(buildings[i - 16], new Vector3(SaveData.current.buildingdata[i].x / 4.0f, SaveData.current.buildingdata[i].y / 4.0f - 0.0625f, SaveData.current.buildingdata[i].z / 4.0f), ReturnRotation());
 				}
 			}
 		}

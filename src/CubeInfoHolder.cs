@@ -463,12 +463,12 @@ public class CubeInfoHolder : MonoBehaviour
 				waterfallstate = 0;
 			}
 			// The neighbours are recalculated before this tile so their waterfall states are
-			// current when this tile's mesh reads them.
+			// current when this tile rechecks its own.
 			leftcubeinfo.CalculateMesh (5);
 			upcubeinfo.CalculateMesh (5);
 			rightcubeinfo.CalculateMesh (5);
 			downcubeinfo.CalculateMesh (5);
-			CalculateMesh (0);
+			CalculateMesh (5);
 		}
 		if (leftcubeinfo.state != 0) {
 			leftcubeinfo.CalculateMesh (5);
@@ -1034,12 +1034,16 @@ public class CubeInfoHolder : MonoBehaviour
 		}
 
 		// Mode 5 re-evaluates the waterfall. An invalid spot (-1) turns the tile back into ground,
-		// and a new waterfall object is created on each positive result.
+		// and a new waterfall object replaces the old one on each positive result.
 		if (loading == 5 && state == 1) {
 			//cheacks for waterfall
 			waterfallstate = CheckWaterfallPlacement();
 			if(waterfallstate > 0)
 			{
+				if(waterfall != null)
+				{
+					Destroy(waterfall);
+				}
 				waterfall = new GameObject("waterfall");
 				waterfall.transform.parent = gameObject.transform;
 				waterfall.transform.localScale = Vector3.one;

@@ -140,9 +140,8 @@ public class MakeGrid : MonoBehaviour
             }
         }
         
-        // Both coordinates use rows, so z starts at the middle row count, not the middle column
-        // count.
-        centerTransform.position = new Vector3(Mathf.FloorToInt(rows/2), 0, Mathf.FloorToInt(rows / 2));
+        // x starts at the middle row and z at the middle column.
+        centerTransform.position = new Vector3(Mathf.FloorToInt(rows/2), 0, Mathf.FloorToInt(columns / 2));
         //Each cube needs to know its neighbours; assign them their neighbours
         for (int i = 0; i < rows;i++){
             for (int j = 0; j < columns;j++){
@@ -442,10 +441,9 @@ public class MakeGrid : MonoBehaviour
         //Enable cubes around the player's camera center. You only make parent gameobjects active, but their state is saved seperately (cubeHolderArray[currentposx, currentposy] != cube.activeSelf)
         if ((x != 0) || (y != 0) || (Input.GetMouseButtonDown(1))||(dragmove.magnitude>0.1f))
         {
-            // The clamp upper bound is cubeholdsizex rather than cubeholdsizex-1; indexes that are
-            // not wrapped in Min below rely on the camera clamp to stay in range.
-            currentPosx = Mathf.Clamp(Mathf.CeilToInt(centerTransform.position.x / chunksize-0.95f),0, cubeholdsizex);
-            currentPosy = Mathf.Clamp(Mathf.CeilToInt(centerTransform.position.z / chunksize - 0.95f),0, cubeholdsizey);
+            // Clamped to the last holder, so the indexes not wrapped in Min below stay in range.
+            currentPosx = Mathf.Clamp(Mathf.CeilToInt(centerTransform.position.x / chunksize-0.95f),0, cubeholdsizex-1);
+            currentPosy = Mathf.Clamp(Mathf.CeilToInt(centerTransform.position.z / chunksize - 0.95f),0, cubeholdsizey-1);
             // Moving one chunk left shows the new left column and hides the column two to the
             // right; this assumes the chunk index changes by at most one per frame.
             if (currentPosx < savePosx)

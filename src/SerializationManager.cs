@@ -1,6 +1,7 @@
 using System.IO;
 using UnityEngine;
 using System;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Runtime.InteropServices;
 
@@ -23,9 +24,10 @@ public class SerializationManager
             Directory.CreateDirectory(path + "/saves");
         }
 
-        FileStream file = File.Create(path + "/saves/"+saveName+".island");
-        formatter.Serialize(file, saveData);
-        file.Close();
+        using (FileStream file = File.Create(path + "/saves/"+saveName+".island"))
+        {
+            formatter.Serialize(file, saveData);
+        }
 
         if (Application.platform == RuntimePlatform.WebGLPlayer)
         {
@@ -67,8 +69,25 @@ public class SerializationManager
     public static BinaryFormatter GetBinaryFormatter()
     {
         BinaryFormatter formatter = new BinaryFormatter();
+        // A file read back may only hold the save's own types.
+        formatter.Binder = new SaveDataBinder();
 
         return formatter;
+    }
+
+    class SaveDataBinder : SerializationBinder
+    {
+        static readonly Type[] saveTypes = { typeof(SaveData), typeof(CubeData[]), typeof(CubeData), typeof(BuildingData[]), typeof(BuildingData), typeof(BridgeData[]), typeof(BridgeData), typeof(InclineData[]), typeof(InclineData) };
+
+        public override Type BindToType(string assemblyName, string typeName)
+        {
+            Type type = Array.Find(saveTypes, t => t.FullName == typeName);
+            if (type == null)
+            {
+                throw new SerializationException("not a save: " + typeName);
+            }
+            return type;
+        }
     }
 
     static void PlatformSafeMessage(string message)

@@ -112,12 +112,16 @@ public class SlopeInclinePlacer : MonoBehaviour
                 }
 
 
-                SaveData.current.bridgedata[x].x = (int)(bridgeholder[x].transform.position.x * 4f);
-                SaveData.current.bridgedata[x].y = (int)(bridgeholder[x].transform.position.y * 4f);
-                SaveData.current.bridgedata[x].z = (int)(bridgeholder[x].transform.position.z * 4f);
+                SaveData.current.bridgedata[x].x = Mathf.RoundToInt(bridgeholder[x].transform.position.x * 4f);
+                SaveData.current.bridgedata[x].y = Mathf.RoundToInt(bridgeholder[x].transform.position.y * 4f);
+                SaveData.current.bridgedata[x].z = Mathf.RoundToInt(bridgeholder[x].transform.position.z * 4f);
                 SaveData.current.bridgedata[x].rotation = rotations[x];
                 SaveData.current.bridgedata[x].type = 1;
                 SaveData.current.bridgedata[x].length = lengths[x];
+            }
+            else
+            {
+                SaveData.current.bridgedata[x] = null;
             }
             if (inclineholder[x] != null)
             {
@@ -126,11 +130,15 @@ public class SlopeInclinePlacer : MonoBehaviour
                     SaveData.current.inclinedata[x] = new InclineData();
                 }
 
-                SaveData.current.inclinedata[x].x = (int)(inclineholder[x].transform.position.x * 4f);
-                SaveData.current.inclinedata[x].y = (int)(inclineholder[x].transform.position.y * 4f);
-                SaveData.current.inclinedata[x].z = (int)(inclineholder[x].transform.position.z * 4f);
+                SaveData.current.inclinedata[x].x = Mathf.RoundToInt(inclineholder[x].transform.position.x * 4f);
+                SaveData.current.inclinedata[x].y = Mathf.RoundToInt(inclineholder[x].transform.position.y * 4f);
+                SaveData.current.inclinedata[x].z = Mathf.RoundToInt(inclineholder[x].transform.position.z * 4f);
                 SaveData.current.inclinedata[x].rotation = rotations[x + 8];
                 SaveData.current.inclinedata[x].type = 0;
+            }
+            else
+            {
+                SaveData.current.inclinedata[x] = null;
             }
         }
     }
@@ -146,6 +154,7 @@ public class SlopeInclinePlacer : MonoBehaviour
         }
        
         load = true;
+        // y takes back the sixteenth that placing puts a structure below the cursor.
         for (int x = 0; x < 8; x++)
         {
             rotations[x] = 0;
@@ -154,8 +163,11 @@ public class SlopeInclinePlacer : MonoBehaviour
             if (SaveData.current.bridgedata[x] != null)
             {
 
-                bridgeholder[x] = Instantiate(structures[SaveData.current.bridgedata[x].length + 1], new Vector3((float)SaveData.current.bridgedata[x].x * 0.25f, (float)SaveData.current.bridgedata[x].y * 0.25f, (float)SaveData.current.bridgedata[x].z * 0.25f), ReturnRotation(SaveData.current.bridgedata[x].rotation));
+                bridgeholder[x] = Instantiate(structures[SaveData.current.bridgedata[x].length + 1], new Vector3((float)SaveData.current.bridgedata[x].x * 0.25f, (float)SaveData.current.bridgedata[x].y * 0.25f - 0.0625f, (float)SaveData.current.bridgedata[x].z * 0.25f), ReturnRotation(SaveData.current.bridgedata[x].rotation));
                 bridgeholder[x].transform.Rotate(Vector3.forward * 45f * (SaveData.current.bridgedata[x].rotation));
+                // The placer's scale for that turn and length, as Update sets it: 0.13 narrower when
+                // straight, and on a diagonal 0.1 narrower for the longest bridge only.
+                bridgeholder[x].transform.localScale = Vector3.one - Vector3.forward / 3f - Vector3.right * (SaveData.current.bridgedata[x].rotation % 2 == 0 ? 0.13f : (SaveData.current.bridgedata[x].length == 2 ? 0.1f : 0f));
                 bridges++;
                 rotations[x] = SaveData.current.bridgedata[x].rotation;
                 lengths[x] = SaveData.current.bridgedata[x].length;
@@ -164,7 +176,7 @@ public class SlopeInclinePlacer : MonoBehaviour
 
             if (SaveData.current.inclinedata[x] != null)
             {
-                inclineholder[x] = Instantiate(structures[0], new Vector3((float)SaveData.current.inclinedata[x].x * 0.25f, (float)SaveData.current.inclinedata[x].y * 0.25f, (float)SaveData.current.inclinedata[x].z * 0.25f), ReturnRotation(SaveData.current.inclinedata[x].rotation));
+                inclineholder[x] = Instantiate(structures[0], new Vector3((float)SaveData.current.inclinedata[x].x * 0.25f, (float)SaveData.current.inclinedata[x].y * 0.25f - 0.0625f, (float)SaveData.current.inclinedata[x].z * 0.25f), ReturnRotation(SaveData.current.inclinedata[x].rotation));
                 inclineholder[x].transform.Rotate(Vector3.forward * 45f * (SaveData.current.inclinedata[x].rotation));
                 inclines++;
                 rotations[x + 8] = SaveData.current.inclinedata[x].rotation;

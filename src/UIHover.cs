@@ -103,7 +103,7 @@ public class UIHover : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler,
             clicktimer = clicktimer + Time.deltaTime*4;
             mat.DisableKeyword("USE_TEXTURE_ON"); //just in case
             float f = InfoHolder.GetAC(0).Evaluate(clicktimer);
-            rt.localScale = Vector2.Lerp(homeScale, homeScale/1.5f, f);
+            rt.localScale = Vector3.Lerp(homeScale, homeScale/1.5f, f);
             img.color = Color.Lerp(homecolor, nothomecolor, f);
             childimg.color = Color.Lerp(Color.white, new Color(1, 1, 1, 0.3f), f);
             if (state != States.menu)
