@@ -6,10 +6,11 @@ using Xunit;
 
 public class SaveLoadTests
 {
-    static string[] Placed(Island island) => island.Map().Split('\n').Where(l => l.Contains(" at ")).ToArray();
+    static string[] Placed(Island island) => island.Map().Split('\n').Where(l => l.Contains(" at ")).OrderBy(l => l).ToArray();
 
-    // Name, x and z of each placed thing; y is kept in quarter units, so a sixteenth is lost.
-    static string[] Where(Island island) => Placed(island).Select(l => string.Join(" ", l.Split(' ').Where((w, i) => i != 3))).ToArray();
+    static (string, Vector3)[] Where() => Object.FindObjectsOfType<Component>().Where(c => c is BuildingCollisionControl || c is BridgeInclineCollisionControl).OrderBy(c => c.name).Select(c => (c.name, c.transform.position)).ToArray();
+
+    static Vector3[] BridgeScales() => Object.FindObjectsOfType<BridgeInclineCollisionControl>().Where(b => b.name.StartsWith("bridge")).OrderBy(b => b.name).Select(b => b.transform.localScale).ToArray();
 
     [Fact]
     public void ASavedIslandLoadsAsItStood()
@@ -48,7 +49,11 @@ public class SaveLoadTests
             key E
             click
             ui bridge2
-            point 26 26
+            point 31 31
+            click
+            ui bridge3
+            point 44 34
+            key E
             click
             key O
             ui save");
@@ -58,6 +63,8 @@ public class SaveLoadTests
         string map = saved.Map();
         Color32[] pixels = saved.pathtex.GetPixels32();
         Quaternion incline = Object.FindObjectsOfType<BridgeInclineCollisionControl>().First().transform.rotation;
+        Vector3[] scales = BridgeScales();
+        (string, Vector3)[] placed = Where();
 
         output = new StringWriter();
         Island loaded = Island.Load(output).Type("key L\nui load");
@@ -68,7 +75,8 @@ public class SaveLoadTests
         Assert.Equal(0.75f, loaded.Tile(30, 30).transform.position.y);
         Assert.NotNull(loaded.Tile(30, 31).transform.Find("waterfall"));
         Assert.Equal(1, loaded.Tile(38, 30).GetPathCorner());
-        Assert.Equal(Where(saved), Where(loaded));
+        Assert.Equal(placed, Where());
+        Assert.Equal(scales, BridgeScales());
         Quaternion turned = Object.FindObjectsOfType<BridgeInclineCollisionControl>().Single(b => b.name == "incline(Clone)").transform.rotation;
         Assert.True(incline * Vector3.forward == turned * Vector3.forward && incline * Vector3.up == turned * Vector3.up);
         Assert.False(InfoHolder.GetLoading());
@@ -78,6 +86,10 @@ public class SaveLoadTests
         loaded.Type("point 36 30\nclick 2\npoint 36 30\nclick");
         Assert.Equal(2, InfoHolder.GetStateState());
         Assert.Equal(0, loaded.Tile(36, 30).GetPathState());
+
+        // What is removed before a save stays removed when it loads.
+        loaded.Type("ui building\npoint 26 40\nclick 1\nui bridge\npoint 44 34\nclick 1\npoint 44 27\nclick 1\nkey O\nui save\nkey L\nui load");
+        Assert.Equal(new[] { "bridge2", "structure4" }, Placed(loaded).Select(l => l.Split(' ')[0]));
     }
 
     [Fact]
@@ -103,6 +115,10 @@ public class SaveLoadTests
         File.WriteAllText(path, "not an island");
         island.Type("key L\nui load");
         Assert.Contains("message: could not open file at " + path, output.ToString());
+        // A file of another type is not read at all.
+        SerializationManager.Save("islandmanager", new System.Collections.Generic.List<int> { 1 });
+        island.Type("key L\nui load");
+        Assert.DoesNotContain("successfully loaded", output.ToString());
 
         Assert.Equal(1, island.Tile(30, 30).GetState());
         Assert.False(InfoHolder.GetLoading());

@@ -61,10 +61,20 @@ public class TerrainTests
         Island island = RaisedBlock().Type("key Alpha1\npoint 30 31\nclick");
         Assert.NotNull(island.Tile(30, 31).transform.Find("waterfall"));
 
+        // A recheck from beside replaces the waterfall: one stays.
+        island.Type("key Alpha2\npoint 31 31\nclick\nwait 1");
+        Transform tile = island.Tile(30, 31).transform;
+        Assert.Equal(1, Enumerable.Range(0, tile.childCount).Count(i => tile.GetChild(i).name == "waterfall"));
+
         // Raising the open side leaves two lower diagonals: -1, and the water goes back to ground.
-        island.Type("key Alpha2\npoint 29 31\nclick\nwait 1");
+        island.Type("point 29 31\nclick\nwait 1");
         Assert.Equal(0, island.Tile(30, 31).GetState());
         Assert.Null(island.Tile(30, 31).transform.Find("waterfall"));
+
+        // Water raised above its whole ring rechecks itself and goes back to ground too.
+        island.Type("key Alpha1\npoint 40 40\nclick\nkey Alpha2\nclick");
+        Assert.Equal(0, island.Tile(40, 40).GetState());
+        Assert.Equal(1, island.Tile(40, 40).GetHeight());
     }
 
     [Fact]
