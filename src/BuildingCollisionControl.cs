@@ -41,8 +41,8 @@ public class BuildingCollisionControl : MonoBehaviour
 			float newvecty = transform.position.y;
 			float newvectz = transform.position.z;
 			RaycastHit hit;
-			int settletaylor = 0;
-			int firstthing = 0;
+			int refusal = 0;
+			int firstheight = 0;
 			for (int i = 0; i < width; i++)
 			{
 				for (int j = 0; j < height; j++)
@@ -53,7 +53,7 @@ public class BuildingCollisionControl : MonoBehaviour
 					{
 						if (hit.collider.gameObject.layer == 8) //house layer 8
 						{
-							settletaylor = 1;
+							refusal = 1;
 							break;
 						}
 						else if (hit.collider.gameObject.layer == 11) //tile layer 11
@@ -64,19 +64,19 @@ public class BuildingCollisionControl : MonoBehaviour
 							// height means a cliff.
 							if (i == 0 && j == 0)
 							{
-								firstthing = cib.GetHeight();
+								firstheight = cib.GetHeight();
 							}
 							else
 							{
-								if (firstthing != cib.GetHeight())
+								if (firstheight != cib.GetHeight())
 								{
-									settletaylor = 2;
+									refusal = 2;
 									break;
 								}
 							}
 							if (cib.GetState() != 0 && !(value == 2 && j == 0))
 							{
-								settletaylor = 3;
+								refusal = 3;
 								break;
 							}
 						}
@@ -86,7 +86,7 @@ public class BuildingCollisionControl : MonoBehaviour
 						Debug.Log("not hit");
 					}
 				}
-				if (settletaylor != 0)
+				if (refusal != 0)
 				{
 					break;
 				}
@@ -94,17 +94,17 @@ public class BuildingCollisionControl : MonoBehaviour
 			// Codes: 1 structure, 2 cliff, 3 water. BuildingRemove keeps the placer's counts in
 			// step with the destroyed object; only houses (0) and player houses (1) are counted,
 			// and ids 2 and 3 would count down the bridges and inclines.
-			if (settletaylor != 0)
+			if (refusal != 0)
 			{
-				if (settletaylor == 1)
+				if (refusal == 1)
 				{
 					ControlManager.current.SendPlayerMessage("too close to another structure!");
 				}
-				if (settletaylor == 2)
+				if (refusal == 2)
 				{
 					ControlManager.current.SendPlayerMessage("too close to a cliff!");
 				}
-				if (settletaylor == 3)
+				if (refusal == 3)
 				{
 					ControlManager.current.SendPlayerMessage("too close to water!");
 				}

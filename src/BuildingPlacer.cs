@@ -17,7 +17,7 @@ public class BuildingPlacer : MonoBehaviour
 	private int state;
 	private int houses;
 	private int yourhouses;
-	private int buildtime;
+	private int rebuildslot;
 	private bool doublecheck;
 	private Vector3 holdvect;
 	private int holdstate;
@@ -176,18 +176,18 @@ public class BuildingPlacer : MonoBehaviour
 	{
 		// Second step of replacing a single-slot structure: the old one was destroyed last frame,
 		// so a new one is placed at the cursor now.
-		if (buildtime > 0 && !doublecheck)
+		if (rebuildslot > 0 && !doublecheck)
 		{
-			buildingholder[buildtime] = Instantiate(buildings[state], new Vector3(transform.position.x, transform.position.y - 0.0625f, transform.position.z), Quaternion.Euler(new Vector3(-90, 0, 180)));
+			buildingholder[rebuildslot] = Instantiate(buildings[state], new Vector3(transform.position.x, transform.position.y - 0.0625f, transform.position.z), Quaternion.Euler(new Vector3(-90, 0, 180)));
 			doublecheck = true;
 		}
-		else if (buildtime > 0 && doublecheck)
+		else if (rebuildslot > 0 && doublecheck)
 		{
-			if (buildingholder[buildtime] == null)
+			if (buildingholder[rebuildslot] == null)
 			{
-				buildingholder[buildtime] = Instantiate(buildings[holdstate], holdvect, Quaternion.Euler(new Vector3(-90, 0, 180)));
+				buildingholder[rebuildslot] = Instantiate(buildings[holdstate], holdvect, Quaternion.Euler(new Vector3(-90, 0, 180)));
 			}
-			buildtime = 0;
+			rebuildslot = 0;
 			doublecheck = false;
 		}
 		if (Input.GetMouseButtonDown(0) && !UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject())
@@ -245,13 +245,13 @@ public class BuildingPlacer : MonoBehaviour
 				if (state > 1)
 				{
 					// Placing an already-present structure moves it: destroy now, rebuild next
-					// frame through buildtime so the placement checks don't hit the old one.
+					// frame through rebuildslot so the placement checks don't hit the old one.
 					if (buildingholder[index] != null)
 					{
 						holdvect = buildingholder[index].transform.position;
 						holdstate = state;
 						Destroy(buildingholder[index]);
-						buildtime = index;
+						rebuildslot = index;
 					}
 					else
 						buildingholder[index] = Instantiate(buildings[state], new Vector3(transform.position.x, transform.position.y - 0.0625f, transform.position.z), Quaternion.Euler(new Vector3(-90, 0, 180)));

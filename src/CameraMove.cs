@@ -15,7 +15,7 @@ public class CameraMove : MonoBehaviour
 	private bool movingup;
 	private bool movingdown;
 	private Vector3 homePos;
-	private Vector3 homequat;
+	private Vector3 homeRot;
 	private float zoom;
 	private float fogdist;
 
@@ -24,7 +24,7 @@ public class CameraMove : MonoBehaviour
 	{
 		state = 0;
 		homePos = transform.localPosition;
-		homequat = transform.localEulerAngles;
+		homeRot = transform.localEulerAngles;
 		fogdist = 16.7f;
 	}
 
@@ -58,7 +58,7 @@ public class CameraMove : MonoBehaviour
 			// Each move interpolates from the current pose, so pressing a key mid-move starts from
 			// where the rig is.
 			homePos = transform.localPosition;
-			homequat = transform.localEulerAngles;
+			homeRot = transform.localEulerAngles;
 		}
 		else if (Input.GetKeyDown(KeyCode.R) && state == 1)
 		{
@@ -67,7 +67,7 @@ public class CameraMove : MonoBehaviour
 			movingup = true;
 			movingdown = false;
 			homePos = transform.localPosition;
-			homequat = transform.localEulerAngles;
+			homeRot = transform.localEulerAngles;
 		}
 		else if (Input.GetKeyDown(KeyCode.F) && state == 1)
 		{
@@ -76,7 +76,7 @@ public class CameraMove : MonoBehaviour
 			movingup = false;
 			movingdown = true;
 			homePos = transform.localPosition;
-			homequat = transform.localEulerAngles;
+			homeRot = transform.localEulerAngles;
 		}
 		else if (Input.GetKeyDown(KeyCode.F) && state == 2)
 		{
@@ -85,7 +85,7 @@ public class CameraMove : MonoBehaviour
 			movingup = false;
 			movingdown = true;
 			homePos = transform.localPosition;
-			homequat = transform.localEulerAngles;
+			homeRot = transform.localEulerAngles;
 		}
 		if (movingup && timer <= 1)
 		{

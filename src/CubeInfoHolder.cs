@@ -1024,7 +1024,7 @@ public class CubeInfoHolder : MonoBehaviour
 		CalculateMesh (5);
 	}
 
-	public void CalculateMesh(int loading)
+	public void CalculateMesh(int mode)
 	{
 		// This may run before Start when a neighbour triggers it, so the components are fetched
 		// lazily.
@@ -1035,7 +1035,7 @@ public class CubeInfoHolder : MonoBehaviour
 
 		// Mode 5 re-evaluates the waterfall. An invalid spot (-1) turns the tile back into ground,
 		// and a new waterfall object replaces the old one on each positive result.
-		if (loading == 5 && state == 1) {
+		if (mode == 5 && state == 1) {
 			//cheacks for waterfall
 			waterfallstate = CheckWaterfallPlacement();
 			if(waterfallstate > 0)

@@ -160,15 +160,15 @@ public class MakeGrid : MonoBehaviour
                 }
                 if (i < rows - 1)
                 {
-                    above = cubeArray[i + 1, j];
+                    right = cubeArray[i + 1, j];
                 }
                 if (j < columns - 1)
                 {
-                    right = cubeArray[i, j + 1];
+                    above = cubeArray[i, j + 1];
                 }
 
                 // Neighbours on the grid border stay null.
-                cih.SetValues(left,right ,above ,below, 0, this);
+                cih.SetValues(left,above ,right ,below, 0, this);
             }
         }
 

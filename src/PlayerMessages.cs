@@ -54,14 +54,14 @@ public class PlayerMessages : MonoBehaviour {
         if (display){
             timer+=Time.deltaTime;
             // Hold time is 0.025 s per character, e.g. 40 characters hold for 1 s before fading.
-            float origintimer = 0.025f*txt.text.Length;
-            if (timer>origintimer){
-                img.color = Color.Lerp(mycolor,mycolora,timer-origintimer);
-                txt.color = Color.Lerp(soncolor,soncolora,timer-origintimer);
+            float holdtime = 0.025f*txt.text.Length;
+            if (timer>holdtime){
+                img.color = Color.Lerp(mycolor,mycolora,timer-holdtime);
+                txt.color = Color.Lerp(soncolor,soncolora,timer-holdtime);
                 img2.color = img.color;
                 txt2.color = txt.color;
             }
-            if (timer>(origintimer+1f)){
+            if (timer>(holdtime+1f)){
                 display=false;
             }
         }
