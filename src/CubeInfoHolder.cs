@@ -1005,9 +1005,9 @@ public class CubeInfoHolder : MonoBehaviour
 				// Pixel channels encode the tile: red holds twice the tile index, green twice the
 				// path type, and blue holds 55 plus the corner code for corners. For example,
 				// corner 2 gives blue 57/255.
-				InfoHolder.GetTexture ().SetPixel (x, y, Color.blue * (float)(55 + pathcorner) / 255f + Color.green * (float)mg.GetPathTypeActual(x, y) * 2f / 255f + Color.red * (i * 2 / 255f));
+				InfoHolder.GetTexture ().SetPixel (x, y, Color.blue * (55 + pathcorner) / 255f + Color.green * mg.GetPathTypeActual(x, y) * 2f / 255f + Color.red * (i * 2 / 255f));
 			} else if (pathcorner == 0) {
-				InfoHolder.GetTexture ().SetPixel (x, y, Color.green * (float)mg.GetPathTypeActual(x, y) * 2f / 255f + Color.red * (i * 2 / 255f));
+				InfoHolder.GetTexture ().SetPixel (x, y, Color.green * mg.GetPathTypeActual(x, y) * 2f / 255f + Color.red * (i * 2 / 255f));
 			}
 
 			mg.SetPathState (x, y, i);

@@ -76,8 +76,8 @@ public class MakeGrid : MonoBehaviour
         cubeArray = new GameObject[rows, columns];
         // Rounds up so a partial chunk at the edge still gets a holder, e.g. 70 rows with
         // chunksize 8 gives 9 holders.
-        cubeholdsizex = Mathf.CeilToInt((float)rows/ (float)chunksize);
-        cubeholdsizey = Mathf.CeilToInt((float)columns / (float)chunksize);
+        cubeholdsizex = Mathf.CeilToInt((float)rows/ chunksize);
+        cubeholdsizey = Mathf.CeilToInt((float)columns / chunksize);
         pathstate = new int[rows, columns];
         pathtype = new int[rows, columns];
         sand = new bool[rows, columns];
@@ -94,8 +94,8 @@ public class MakeGrid : MonoBehaviour
                 pathstate[i, j] = 0;
                 pathtype[i, j] = 0;
 
-                int p = Mathf.FloorToInt((float)i / (float)chunksize);
-                int q = Mathf.FloorToInt((float)j / (float)chunksize);
+                int p = Mathf.FloorToInt((float)i / chunksize);
+                int q = Mathf.FloorToInt((float)j / chunksize);
                 // Holder is created on the first cube of each chunk; the loop order guarantees it
                 // exists before the rest of that chunk is parented to it.
                 if ((i % chunksize==0)&&(j%chunksize==0))

@@ -163,7 +163,7 @@ public class SlopeInclinePlacer : MonoBehaviour
             if (SaveData.current.bridgedata[x] != null)
             {
 
-                bridgeholder[x] = Instantiate(structures[SaveData.current.bridgedata[x].length + 1], new Vector3((float)SaveData.current.bridgedata[x].x * 0.25f, (float)SaveData.current.bridgedata[x].y * 0.25f - 0.0625f, (float)SaveData.current.bridgedata[x].z * 0.25f), ReturnRotation(SaveData.current.bridgedata[x].rotation));
+                bridgeholder[x] = Instantiate(structures[SaveData.current.bridgedata[x].length + 1], new Vector3(SaveData.current.bridgedata[x].x * 0.25f, SaveData.current.bridgedata[x].y * 0.25f - 0.0625f, SaveData.current.bridgedata[x].z * 0.25f), ReturnRotation(SaveData.current.bridgedata[x].rotation));
                 bridgeholder[x].transform.Rotate(Vector3.forward * 45f * (SaveData.current.bridgedata[x].rotation));
                 // The placer's scale for that turn and length, as Update sets it: 0.13 narrower when
                 // straight, and on a diagonal 0.1 narrower for the longest bridge only.
@@ -176,7 +176,7 @@ public class SlopeInclinePlacer : MonoBehaviour
 
             if (SaveData.current.inclinedata[x] != null)
             {
-                inclineholder[x] = Instantiate(structures[0], new Vector3((float)SaveData.current.inclinedata[x].x * 0.25f, (float)SaveData.current.inclinedata[x].y * 0.25f - 0.0625f, (float)SaveData.current.inclinedata[x].z * 0.25f), ReturnRotation(SaveData.current.inclinedata[x].rotation));
+                inclineholder[x] = Instantiate(structures[0], new Vector3(SaveData.current.inclinedata[x].x * 0.25f, SaveData.current.inclinedata[x].y * 0.25f - 0.0625f, SaveData.current.inclinedata[x].z * 0.25f), ReturnRotation(SaveData.current.inclinedata[x].rotation));
                 inclineholder[x].transform.Rotate(Vector3.forward * 45f * (SaveData.current.inclinedata[x].rotation));
                 inclines++;
                 rotations[x + 8] = SaveData.current.inclinedata[x].rotation;
