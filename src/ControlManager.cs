@@ -194,8 +194,7 @@ public class ControlManager : MonoBehaviour
         // Save event runs first so listeners copy live positions into SaveData.current before it
         // is written.
         current.SaveEvent();
-        string path = "";
-        path = Application.persistentDataPath;
+        string path = Application.persistentDataPath;
         if (SerializationManager.Save("islandmanager", SaveData.current))
         {
             current.SendPlayerMessage("file saved to " + path + "/saves/islandmanager.island");
@@ -207,8 +206,7 @@ public class ControlManager : MonoBehaviour
     }
     public void LoadSetup()
     {
-        string path = "";
-        path = Application.persistentDataPath;
+        string path = Application.persistentDataPath;
         // Pre-load lets listeners clear state before SaveData.current is replaced.
         current.PreLoadEvent();
         // A file that is missing or not a save leaves the island and its save data as they are.

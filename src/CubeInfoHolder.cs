@@ -351,16 +351,6 @@ public class CubeInfoHolder : MonoBehaviour
 
 		int pathtype = mg.GetPathTypeActual (x, y);
 
-		int u = mg.GetPathState (x, y+1);
-		int r = mg.GetPathState (x+1, y);
-		int d = mg.GetPathState (x, y-1);
-		int l = mg.GetPathState (x-1, y);
-
-		int ut = mg.GetPathTypeActual(x, y+1);
-		int rt = mg.GetPathTypeActual(x+1, y);
-		int dt = mg.GetPathTypeActual(x, y-1);
-		int lt = mg.GetPathTypeActual(x-1, y);
-
 		if(mg.GetPathState (x, y + 1) != 0)
 		{
 			if (mg.GetPathTypeActual (x, y + 1) == pathtype) {

@@ -15,9 +15,7 @@ public class SerializationManager
     {
         BinaryFormatter formatter = GetBinaryFormatter();
 
-        string path = "";
-
-        path = Application.persistentDataPath;
+        string path = Application.persistentDataPath;
 
         if(!Directory.Exists(path + "/saves"))
         {

@@ -42,6 +42,5 @@ public class UIMoveController : MonoBehaviour
 
     public void StartMove(int oldstate, int newstate)
     {
-        int children = windows[newstate - 1].transform.childCount;
     }
 }
