@@ -28,7 +28,7 @@ public class BuildingPlacer : MonoBehaviour
 		ControlManager.current.onBuildingRemove += OnBuildingRemove;
 		ControlManager.current.onSaveEvent += OnSaveEvent;
 		ControlManager.current.onLoadEvent += OnLoadEvent;
-		// Slot count must match the 23 used by OnLoadEvent and the save data index range.
+		// Slot count must match the save data index range.
 		buildingholder = new GameObject[23];
 		mesh = GetComponent<MeshFilter>();
 		state = 0;
@@ -112,11 +112,11 @@ public class BuildingPlacer : MonoBehaviour
 	{
 		houses = 0;
 		yourhouses = 0;
-		for (int i = 0; i < 23; i++)
+		for (int i = 0; i < buildingholder.Length; i++)
 		{
 			Destroy(buildingholder[i]);
 		}
-		for (int i = 0; i < 23; i++)
+		for (int i = 0; i < buildingholder.Length; i++)
 		{
 			if (SaveData.current.buildingdata[i] != null)
 			{
@@ -178,14 +178,14 @@ public class BuildingPlacer : MonoBehaviour
 		// so a new one is placed at the cursor now.
 		if (rebuildslot > 0 && !doublecheck)
 		{
-			buildingholder[rebuildslot] = Instantiate(buildings[state], new Vector3(transform.position.x, transform.position.y - 0.0625f, transform.position.z), Quaternion.Euler(new Vector3(-90, 0, 180)));
+			buildingholder[rebuildslot] = Instantiate(buildings[state], new Vector3(transform.position.x, transform.position.y - 0.0625f, transform.position.z), ReturnRotation());
 			doublecheck = true;
 		}
 		else if (rebuildslot > 0 && doublecheck)
 		{
 			if (buildingholder[rebuildslot] == null)
 			{
-				buildingholder[rebuildslot] = Instantiate(buildings[holdstate], holdvect, Quaternion.Euler(new Vector3(-90, 0, 180)));
+				buildingholder[rebuildslot] = Instantiate(buildings[holdstate], holdvect, ReturnRotation());
 			}
 			rebuildslot = 0;
 			doublecheck = false;
@@ -216,7 +216,7 @@ public class BuildingPlacer : MonoBehaviour
 					{
 						if (buildingholder[i] == null)
 						{
-							buildingholder[i] = Instantiate(buildings[state], new Vector3(transform.position.x, transform.position.y - 0.0625f, transform.position.z), Quaternion.Euler(new Vector3(-90, 0, 180)));
+							buildingholder[i] = Instantiate(buildings[state], new Vector3(transform.position.x, transform.position.y - 0.0625f, transform.position.z), ReturnRotation());
 							break;
 						}
 					}
@@ -232,7 +232,7 @@ public class BuildingPlacer : MonoBehaviour
 					{
 						if (buildingholder[i + 10] == null)
 						{
-							buildingholder[i + 10] = Instantiate(buildings[state], new Vector3(transform.position.x, transform.position.y - 0.0625f, transform.position.z), Quaternion.Euler(new Vector3(-90, 0, 180)));
+							buildingholder[i + 10] = Instantiate(buildings[state], new Vector3(transform.position.x, transform.position.y - 0.0625f, transform.position.z), ReturnRotation());
 							break;
 						}
 					}
@@ -254,7 +254,7 @@ public class BuildingPlacer : MonoBehaviour
 						rebuildslot = index;
 					}
 					else
-						buildingholder[index] = Instantiate(buildings[state], new Vector3(transform.position.x, transform.position.y - 0.0625f, transform.position.z), Quaternion.Euler(new Vector3(-90, 0, 180)));
+						buildingholder[index] = Instantiate(buildings[state], new Vector3(transform.position.x, transform.position.y - 0.0625f, transform.position.z), ReturnRotation());
 				}
 			}
 		}
