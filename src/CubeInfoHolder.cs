@@ -19,8 +19,6 @@ public class CubeInfoHolder : MonoBehaviour
 	private int cliffstate;
 	private int height;
 
-	private int mode = 1;
-
 	private MeshFilter mesh;
 	private Renderer rend;
 
